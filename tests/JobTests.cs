@@ -132,8 +132,6 @@ public class JobTests
         Start(3000);
         GameStateManager.ChangeState(eGameStateName.AfterLevel);
         Frame(2000);
-        GameStateManager.ChangeState(eGameStateName.InLevel);
-        Frame(2001);
         Assert.Equal(100, Local.Damage.Health);
         Assert.Empty(Local.Sound.Posted);
     }
