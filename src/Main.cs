@@ -75,9 +75,9 @@ namespace Zenvevel.Ordnance
             LevelID = RundownManager.Current.m_activeExpedition.LevelLayoutData;
             Debug.Log($"{LevelID}");
 
-            PlayerAgent p = PlayerManager.Current.m_localPlayerAgentInLevel; //Grab weapons for later
-            var weaponlist = p.FPItemHolder.GetComponentsInChildren<BulletWeapon>(true);
-            var shotgunlist = p.FPItemHolder.GetComponentsInChildren<Shotgun>(true);
+            PlayerAgent localPlayer = PlayerManager.Current.m_localPlayerAgentInLevel; //Grab weapons for later
+            var weaponlist = localPlayer.FPItemHolder.GetComponentsInChildren<BulletWeapon>(true);
+            var shotgunlist = localPlayer.FPItemHolder.GetComponentsInChildren<Shotgun>(true);
 
             switch (LevelID)
             {
@@ -150,24 +150,24 @@ namespace Zenvevel.Ordnance
                         GameStateManager.ChangeState(eGameStateName.AfterLevel);
                     }
 
-                    PUI_ObjectiveTimer obj = GuiManager.PlayerLayer.m_objectiveTimer;
+                    PUI_ObjectiveTimer objectiveTimer = GuiManager.PlayerLayer.m_objectiveTimer;
                     // Zero means the bomb was defused or has already gone off, so the timer is
                     // hidden and nothing below runs.
                     if (BombTimer == 0f)
                     {
-                        obj.SetVisible(false);
+                        objectiveTimer.SetVisible(false);
                         break;
                     }
 
                     // Seconds left on the countdown. For example, a start at Time.time 100 gives
                     // BombTimer 1900, so at 400 this is 1500.
-                    float num = (BombTimer - Time.time);
+                    float secondsLeft = (BombTimer - Time.time);
 
-                    obj.SetVisible(true);
-                    obj.UpdateTimerTitle("<color=#FF3300>SELF DESTRUCT SEQUENCE</color>");
+                    objectiveTimer.SetVisible(true);
+                    objectiveTimer.UpdateTimerTitle("<color=#FF3300>SELF DESTRUCT SEQUENCE</color>");
                     // The 1800 must match the countdown length set at expedition start so the
                     // display scales correctly.
-                    obj.UpdateTimerText(num, 1800f, new Color(1f, 0.2f, 0f));
+                    objectiveTimer.UpdateTimerText(secondsLeft, 1800f, new Color(1f, 0.2f, 0f));
 
                     if (Time.time < BombTimer)
                     {
@@ -176,12 +176,12 @@ namespace Zenvevel.Ordnance
 
                     Debug.Log($"Timer ({Time.time}) has exceeded the BombTimer {BombTimer} - your ded lol");
                     EnvironmentStateManager.AttemptStartFogTransition(3u, 1.5f); //Post-Boom lighting
-                    PlayerAgent targ = PlayerManager.GetLocalPlayerAgent();
-                    targ.Sound.Post(AK.EVENTS.STICKYMINEEXPLODE, targ.Position); //Explosion sound(s)
-                    targ.Sound.Post(AK.EVENTS.SCOUT_DEATH_SCREAM, targ.Position);
-                    targ.Sound.Post(AK.EVENTS.DISTANT_ROAR_TANK, targ.Position);
+                    PlayerAgent localPlayer = PlayerManager.GetLocalPlayerAgent();
+                    localPlayer.Sound.Post(AK.EVENTS.STICKYMINEEXPLODE, localPlayer.Position); //Explosion sound(s)
+                    localPlayer.Sound.Post(AK.EVENTS.SCOUT_DEATH_SCREAM, localPlayer.Position);
+                    localPlayer.Sound.Post(AK.EVENTS.DISTANT_ROAR_TANK, localPlayer.Position);
                     // The damage is far above any health, so it always kills the local player.
-                    targ.Damage.NoAirDamage(100000f); //Kill
+                    localPlayer.Damage.NoAirDamage(100000f); //Kill
                     // The state change is delayed five seconds so the effects can play before the
                     // level ends.
                     FailTimer = Time.time + 5f;
