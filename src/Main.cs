@@ -43,8 +43,7 @@ namespace Zenvevel.Ordnance
             // player, and only after fog damage is enabled.
             if (data.infection > 0 && Patch_WardenObjectiveManager.FogDamageFlag) //If adding infection and in zone, do damage
             {
-                PlayerAgent t = PlayerManager.GetLocalPlayerAgent();
-                t.Damage.NoAirDamage(1f);
+                PlayerManager.GetLocalPlayerAgent().Damage.NoAirDamage(1f);
             }
         }
     }
@@ -161,7 +160,7 @@ namespace Zenvevel.Ordnance
 
                     // Seconds left on the countdown. For example, a start at Time.time 100 gives
                     // BombTimer 1900, so at 400 this is 1500.
-                    float secondsLeft = (BombTimer - Time.time);
+                    float secondsLeft = BombTimer - Time.time;
 
                     objectiveTimer.SetVisible(true);
                     objectiveTimer.UpdateTimerTitle("<color=#FF3300>SELF DESTRUCT SEQUENCE</color>");
